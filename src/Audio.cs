@@ -21,10 +21,10 @@ public class Audio : MonoBehaviour
 
     void Update()
     {
-        // The time runs down only after the ready sound has finished.
+        // The time runs down only after the ready sound has finished, and stops at zero.
         if (!ready.isPlaying)
         {
-            timerRemaining -= Time.deltaTime;
+            timerRemaining = Mathf.Max(0, timerRemaining - Time.deltaTime);
 
         }
 

@@ -179,6 +179,8 @@ public class SceneTests
         m_scene.Audio.timerRemaining = 0.1f;
         Until(() => !m_scene.Shown().Contains("before"));
         Assert.True(m_scene.Audio.ninja.enabled);
+        Wait(0.1);
+        Assert.Equal("0:00", m_scene.Audio.timertext.text);
 
         Do("round2");
         Assert.Contains("before 0:50", m_scene.Shown());
