@@ -30,8 +30,8 @@ public class Audio : MonoBehaviour
 
         int minutes = Mathf.FloorToInt(timerRemaining / 60);
         // With 65.4 s left this gives minutes 1 and seconds 5, shown as "1:05".
-        int secnods = Mathf.FloorToInt(timerRemaining - minutes * 60);
-        timertext.text = string.Format("{0:0}:{1:00}", minutes, secnods);
+        int seconds = Mathf.FloorToInt(timerRemaining - minutes * 60);
+        timertext.text = string.Format("{0:0}:{1:00}", minutes, seconds);
 
         if (timerRemaining <= 0)
         {
