@@ -88,7 +88,7 @@ public class Main : MonoBehaviour
         if (m_ninjaCountdown != null)
         {
             m_ninjaCountdown.gameObject.SetActive(false);
-            m_ninjaCountdown.TimeoutEvent += M_mainTimerCountdown_NinjaCountdown_TimeoutEvent;
+            m_ninjaCountdown.TimeoutEvent += M_ninjaCountdown_TimeoutEvent;
         }
         if(m_resumeRestartPopup != null)
         {
@@ -377,7 +377,7 @@ public class Main : MonoBehaviour
     /// <summary>
     /// Only reveals the final button; the last countdown object stays on screen.
     /// </summary>
-    private void M_mainTimerCountdown_NinjaCountdown_TimeoutEvent()
+    private void M_ninjaCountdown_TimeoutEvent()
     {
         if (m_buttonNINJA != null)
             m_buttonNINJA.gameObject.SetActive(true);
