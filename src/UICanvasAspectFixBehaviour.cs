@@ -44,7 +44,7 @@ public class UICanvasAspectFixBehaviour : MonoBehaviour
 
         // Keeps the height and sets width = height × screen aspect. For example, 1920 high on a
         // 1080×1920 screen gives 1080.
-        sizeDelta.x = sizeDelta.y * (float)((float)m_lastWidth / (float)m_lastHeight);
+        sizeDelta.x = sizeDelta.y * ((float)m_lastWidth / m_lastHeight);
 
         m_rectTransform.sizeDelta = sizeDelta;
     }
