@@ -90,7 +90,7 @@ public class MainTimer : MonoBehaviour
         else
         {
             // The +1 rounds the display up. With 40 s and 0.3 s elapsed, 40.7 s are left and 40
-            // shows; 0 shows only when the event is about to fire.
+            // shows; the last second shows 1, and the event fires in place of 0.
             System.TimeSpan remainTime = System.TimeSpan.FromSeconds(m_secondsToCount - diffTime.TotalSeconds + 1);
             int minutes = remainTime.Minutes;
             int seconds = remainTime.Seconds;
